@@ -21,10 +21,9 @@ public class PrefabScript : MonoBehaviour
     // Gravity acceleration.
     public float gravity = 30.0f;
     /// <summary>
-    /// Static, so this vertical speed is shared by every clone and by nothing else of this class;
-    /// one clone's jump or landing changes it for the rest.
+    /// This clone's own vertical speed.
     /// </summary>
-    public static float verticalVelocity;
+    public float verticalVelocity;
 
 
     // Stores the movement per frame.
@@ -46,7 +45,7 @@ public class PrefabScript : MonoBehaviour
     private Animator anim;
 
     /// <summary>
-    /// Static as well, so it holds the position of whichever clone ran Move last.
+    /// Static, so it holds the position of whichever clone ran Move last.
     /// </summary>
     public static Vector3 playerPos;
 
@@ -74,7 +73,8 @@ public class PrefabScript : MonoBehaviour
 
 
     /// <summary>
-    /// Held keys being replayed; each stays true until its frame countdown reaches zero.
+    /// Held keys being replayed; a and d stay true until their frame countdown reaches zero, w only
+    /// on its press frame.
     /// </summary>
     private bool w, a, d;
 
@@ -206,8 +206,6 @@ public class PrefabScript : MonoBehaviour
             //check if double jumping
             if (w && secondjumpAvail)
             {
-                // w stays true for its whole replayed hold, so a long hold can spend the second
-                // jump on the next airborne frame.
                 verticalVelocity = jumpForce;
                 secondjumpAvail = false;
             }
@@ -217,6 +215,8 @@ public class PrefabScript : MonoBehaviour
             moveVector.x = lastMotion.x;
 
         }
+        // Each replayed w press jumps once, on its press frame, as the player's GetKeyDown does.
+        w = false;
     }
 
     /// <summary>
@@ -266,7 +266,7 @@ public class PrefabScript : MonoBehaviour
         {
             // Indexing happens before the bounds test, so past the last entry the indexer throws
             // and the catch below ends replay for this round.
-            if (Frame == MemoryClone[actions].down && actions < MemoryClone.Count)
+            while (Frame == MemoryClone[actions].down && actions < MemoryClone.Count)
             {
                 if (MemoryClone[actions].button == "a")
                 {
@@ -287,8 +287,6 @@ public class PrefabScript : MonoBehaviour
                     w = true;
                 }
 
-                // At most one entry is consumed per frame; a second entry with the same down frame
-                // fires one frame late or never.
                 actions++;
             }
         }

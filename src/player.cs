@@ -23,7 +23,7 @@ public class player : MonoBehaviour
     // Gravity acceleration.
     public float gravity = 30.0f;
     /// <summary>
-    /// Static, shared with nothing in PrefabScript, which has its own static.
+    /// Static, shared with nothing in PrefabScript, where each clone has its own.
     /// </summary>
     public static float verticalVelocity;
 
@@ -85,15 +85,16 @@ public class player : MonoBehaviour
             // Spawns the clone in lane numberOfDudes at the same x/y start the player returns to.
             GameObject New = Instantiate(Prefab, new Vector3(16f, -13f, numberOfDudes), transform.rotation) as GameObject;
             // Copies the entries into the clone's list before Memory is cleared, so the clone
-            // keeps this round's inputs.
+            // keeps this round's inputs, in order of down as it replays them.
+            Memory.Sort((x, y) => x.down.CompareTo(y.down));
             New.GetComponent<PrefabScript>().MemoryClone.AddRange(Memory);
             New.GetComponent<PrefabScript>().zPos = numberOfDudes;
-            // A hold still pressed at the round change is recorded next round with its down frame
-            // from the old round.
             Memory.RemoveRange(0, Memory.Count);
             numberOfDudes++;
             transform.position = new Vector3(16f, -13f, 0);
             Frame = 0;
+            // A hold still pressed at the round change counts from frame 0 of the new round.
+            aDown = dDown = wDown = 0;
         }
 
         //Memory list
@@ -123,7 +124,9 @@ public class player : MonoBehaviour
         //check if the controller is grounded
         if (Iscontrollergrounded())
         {
-            verticalVelocity = 0;
+            // Only a fall is stopped, so a jump pad's upward speed carries the player off the ground.
+            if (verticalVelocity < 0)
+                verticalVelocity = 0;
             //check if jumping
             if (Input.GetKeyDown(KeyCode.W) && (!Input.GetKeyDown(KeyCode.A)) && (!Input.GetKeyDown(KeyCode.D)))
             {
@@ -213,8 +216,7 @@ public class player : MonoBehaviour
                 break;
 
             case ("JumpPad"):
-                // Double jump strength; the grounded reset in the next Update can clear it if the
-                // pad still reads as ground.
+                // Double jump strength.
                 verticalVelocity = jumpForce * 2;
                 break;
         }

@@ -13,6 +13,8 @@ public class JobTests
     // The example's level: a floor whose top is at y = -14 under all lanes.
     internal static Level Floor()
     {
+        // Statics outlive a scene here; a new run of the game starts them at 0.
+        player.verticalVelocity = 0;
         Level level = new Level();
         level.Box("Untagged", 30, -14.5f, 4, 60, 1, 10);
         return level;
