@@ -199,6 +199,7 @@ namespace UnityEngine
 
             collisionFlags = CollisionFlags.None;
             List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
+            HashSet<BoxCollider> now = new HashSet<BoxCollider>();
             foreach (BoxCollider box in Engine.Boxes)
             {
                 int axis = Overlap(box, out Vector3 overlap);
@@ -208,9 +209,9 @@ namespace UnityEngine
                 normal[axis] = transform.position[axis] >= box.bounds.center[axis] ? 1 : -1;
                 collisionFlags |= axis != 1 ? CollisionFlags.Sides : normal.y > 0 ? CollisionFlags.Below : CollisionFlags.Above;
                 hits.Add(new ControllerColliderHit { gameObject = box.gameObject, normal = normal });
+                now.Add(box);
             }
 
-            HashSet<BoxCollider> now = new HashSet<BoxCollider>(hits.Select(h => h.gameObject.GetComponent<BoxCollider>()));
             foreach (ControllerColliderHit hit in hits)
                 gameObject.SendMessage("OnControllerColliderHit", hit);
             foreach (BoxCollider box in now.Except(touching))
