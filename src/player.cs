@@ -200,10 +200,10 @@ public class player : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Space))
             {
-                // Wall jump push, but moveVector is rebuilt in Update before the next Move, so
-                // only its use within this frame applies.
+                // Wall jump: the jump speed carries into the next Update, where moveVector, and
+                // with it the push along the wall's normal, is rebuilt from input.
                 moveVector = (hit.normal) * speed;
-                moveVector.y = jumpForce;
+                verticalVelocity = jumpForce;
                 secondjumpAvail = true;
             }
 
@@ -297,9 +297,7 @@ public class player : MonoBehaviour
             wDown = Frame;
         }
 
-        // A w release is dropped on a frame when a or d is pressed down, so that jump is not
-        // replayed.
-        if (Input.GetKeyUp(KeyCode.W) && (!Input.GetKeyDown(KeyCode.A)) && (!Input.GetKeyDown(KeyCode.D)))
+        if (Input.GetKeyUp(KeyCode.W))
         {
             wUp = Frame;
             MemoryEntry memory = new MemoryEntry();

@@ -117,7 +117,7 @@ public class JobTests
     }
 
     [Fact]
-    public void SpaceAgainstWallInAirGivesBackAirJump()
+    public void SpaceAgainstWallInAirJumpsAndGivesBackAirJump()
     {
         Level level = Floor();
         level.Box("Untagged", 12, -11, 0, 1, 6, 1);
@@ -129,6 +129,7 @@ public class JobTests
         level.Run("a+w", 1);
         Assert.Equal(6.5f, player.verticalVelocity, 3);
         level.Run("a+space", 1);
+        Assert.Equal(10f, player.verticalVelocity, 3);
         level.Run("a", 5);
         level.Run("a+w", 1);
         Assert.Equal(9.5f, player.verticalVelocity, 3);
