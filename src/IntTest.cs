@@ -3,9 +3,9 @@ using UnityEngine;
 public class IntTest : MonoBehaviour
 {
     /// <summary>
-    /// Equals int.MaxValue; adding 1 to it in an unchecked context wraps to int.MinValue.
+    /// Adding 1 to it in an unchecked context wraps to int.MinValue.
     /// </summary>
-    int intmax = 2147483647;
+    int intmax = int.MaxValue;
     int fisk = 10;
     float laks = 0.3f;
 
